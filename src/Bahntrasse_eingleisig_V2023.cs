@@ -42,9 +42,7 @@ namespace Subassembly
             }
             else
             {
-                // With a proxy dll present but no template, nothing is loaded, so the static
-                // fields stay null and every public method then fails on Invoke.
-                return;// If ProxyDllTemplate.tpl is missing?!
+                // If ProxyDllTemplate.tpl is missing, the existing proxy dll is loaded as it is.
             }
            
             if (bRecompileProxyDll)
@@ -71,15 +69,15 @@ namespace Subassembly
         //Find out proxy class and its methods
         private static void InitializeMethods(string dllFile)
         {
-            // Any load or lookup failure is silently ignored; callers only see it later as a null
-            // reference when a method is invoked.
+            // Any load or lookup failure is thrown again with its cause, so that it escapes the
+            // static constructor like a compile error does.
             try
             {
                 //Load compiled assembly
                 var aProxylAssy = Assembly.LoadFrom(dllFile);
                 // The type name must match the namespace and class that the template declares
                 // after the placeholder is replaced; passing true throws instead of returning
-                // null, which the catch below swallows, leaving all fields null.
+                // null, which the catch below reports with its cause.
                 Type tpe = aProxylAssy.GetType("Autodesk.SubassemblyComposer.CivilRuntime.Bahntrasse_eingleisig_V2023", true);
                 _DrawMethod = tpe.GetMethod("Draw");
                 _GetLogicalNamesMethod = tpe.GetMethod("GetLogicalNames");
@@ -88,8 +86,9 @@ namespace Subassembly
 
                 _subassemblyProxy = Activator.CreateInstance(tpe);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new ApplicationException("Failed to load proxy dll!", ex);
             }
         }
         //Compile the codes in the specified file
@@ -107,7 +106,7 @@ namespace Subassembly
                 {
                     // This exception escapes the static constructor, so the class becomes unusable
                     // for the rest of the process as a TypeInitializationException.
-                    throw new ApplicationException("Failed to compile assembly from source!" + results.Errors.ToString());
+                    throw new ApplicationException("Failed to compile assembly from source!" + Environment.NewLine + string.Join(Environment.NewLine, System.Linq.Enumerable.Cast<System.CodeDom.Compiler.CompilerError>(results.Errors)));
                 }
             }
         }

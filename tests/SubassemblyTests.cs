@@ -69,14 +69,13 @@ public class SubassemblyTests
     }
 
     [Fact]
-    public void ProxyWithoutTemplateLoadsNothingAndTheCallFails()
+    public void ProxyWithoutTemplateIsLoadedAsItIs()
     {
         string host = NewHost();
         Run(host, "Draw");
         File.Delete(Path.Combine(host, "ProxyDllTemplate.tpl"));
         var run = Run(host, "Draw");
-        Assert.NotEqual(0, run.ExitCode);
-        Assert.Contains("NullReferenceException", run.Output);
-        Assert.DoesNotContain(".Draw" + BuiltFor, run.Output);
+        Assert.Equal(0, run.ExitCode);
+        Assert.Equal("Bahntrasse_eingleisig_V2023.Draw" + BuiltFor, run.Output.Trim());
     }
 }
