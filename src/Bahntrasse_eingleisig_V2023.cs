@@ -34,10 +34,10 @@ namespace Subassembly
             else if (File.Exists(proxyDllTemplateFile))
             {
                 var proxydllTime = File.GetLastWriteTime(proxyDllFile);
-                var tmpldllTime = File.GetLastWriteTime(proxyDllTemplateFile);
+                var templateTime = File.GetLastWriteTime(proxyDllTemplateFile);
                 // Recompiles only when the template is strictly newer; equal timestamps keep the
                 // existing proxy.
-                if (proxydllTime < tmpldllTime)
+                if (proxydllTime < templateTime)
                     bRecompileProxyDll = true;
             }
             else
@@ -74,17 +74,17 @@ namespace Subassembly
             try
             {
                 //Load compiled assembly
-                var aProxylAssy = Assembly.LoadFrom(dllFile);
+                var proxyAssembly = Assembly.LoadFrom(dllFile);
                 // The type name must match the namespace and class that the template declares
                 // after the placeholder is replaced; passing true throws instead of returning
                 // null, which the catch below reports with its cause.
-                Type tpe = aProxylAssy.GetType("Autodesk.SubassemblyComposer.CivilRuntime.Bahntrasse_eingleisig_V2023", true);
-                _DrawMethod = tpe.GetMethod("Draw");
-                _GetLogicalNamesMethod = tpe.GetMethod("GetLogicalNames");
-                _GetInputParametersMethod = tpe.GetMethod("GetInputParameters");
-                _GetOutputParametersMethod = tpe.GetMethod("GetOutputParameters");
+                Type proxyType = proxyAssembly.GetType("Autodesk.SubassemblyComposer.CivilRuntime.Bahntrasse_eingleisig_V2023", true);
+                _DrawMethod = proxyType.GetMethod("Draw");
+                _GetLogicalNamesMethod = proxyType.GetMethod("GetLogicalNames");
+                _GetInputParametersMethod = proxyType.GetMethod("GetInputParameters");
+                _GetOutputParametersMethod = proxyType.GetMethod("GetOutputParameters");
 
-                _subassemblyProxy = Activator.CreateInstance(tpe);
+                _subassemblyProxy = Activator.CreateInstance(proxyType);
             }
             catch (Exception ex)
             {
