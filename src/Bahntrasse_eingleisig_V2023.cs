@@ -55,10 +55,7 @@ namespace Subassembly
                 //Specify the referenced assembly files explictly. If your 
                 //subassembly uses more 3rd party dlls, specify their locations 
                 //the same way
-                const string systemforms = "System.Windows.Forms.dll";
-                const string microsoftcsharp = "Microsoft.CSharp.dll";
-                const string system = "System.dll";
-                String[] ReferencedAssemblies = {systemforms, microsoftcsharp, system};
+                String[] ReferencedAssemblies = {"System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll"};
                 //Delete file first if already exists
                 if (File.Exists(proxyDllFile))
                     File.Delete(proxyDllFile);
